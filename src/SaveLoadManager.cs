@@ -104,7 +104,7 @@ public class SaveLoadManager : MonoBehaviour
 
     public SavedGame GetSave(int i)
     {
-        if(i < saves.Count -1)
+        if(i < saves.Count)
         {
             return saves[i];
         }
@@ -196,7 +196,7 @@ public class SaveLoadManager : MonoBehaviour
 	
     private bool isSavable()
     { 
-        if ( GameManager.GetGameState() != GameManager.GameState_InGame || GameManager.GetInGameState() != GameManager.InGameState_Play)
+        if ( GameManager.GetGameState() != GameManager.GameState.InGame || GameManager.GetInGameState() != GameManager.InGameState.Play)
             return false;
         if( !MasterManager.playerControl.IsSafePosition() || CutSceneManager.Get().IsAnythingPlaying())
             return false;

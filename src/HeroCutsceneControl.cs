@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class HeroCutsceneControl : MonoBehaviour
+{
+    public bool sleeping;
+
+    public void StartSleep()
+    {
+        sleeping = true;
+    }
+
+    public void EndSleep()
+    {
+        sleeping = false;
+    }
+}
