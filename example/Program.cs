@@ -136,7 +136,8 @@ public static class Program
         spawn.transform.position = new Vector3(12f, 0f, -4f);
         GameObject boat = Child(guild, "earthShip2");
         AddAnimation(boat, Clip("earthShip2_intro", 60f));
+        Material grass = new Material { name = "grass" };
         foreach (string part in new[] { "grassTuft01", "grassTuft02", "firTree" })
-            Child(boat, part).AddComponent<MeshRenderer>().sharedMaterial = new Material { name = part };
+            Child(boat, part).AddComponent<MeshRenderer>().sharedMaterial = part == "firTree" ? new Material { name = "fir" } : grass;
     }
 }
