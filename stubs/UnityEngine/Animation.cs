@@ -12,6 +12,7 @@ namespace UnityEngine
         public string stringParameter;
         public float floatParameter;
         public int intParameter;
+        public Object objectReferenceParameter;
     }
 
     public class AnimationClip : Object
@@ -101,7 +102,7 @@ namespace UnityEngine
                 foreach (AnimationEvent e in s.clip.events)
                 {
                     if (e.time > from && e.time <= to && gameObject)
-                        gameObject.SendMessage(e.functionName, e.stringParameter ?? (object)(e.floatParameter != 0f ? e.floatParameter : e.intParameter));
+                        gameObject.SendMessage(e.functionName, e.stringParameter ?? (object)e.objectReferenceParameter ?? (e.floatParameter != 0f ? (object)e.floatParameter : e.intParameter));
                 }
                 if (to >= s.length)
                     s.playing = false;

@@ -156,7 +156,7 @@ namespace UnityEngine
 
     public enum AvatarIKGoal { LeftFoot, RightFoot, LeftHand, RightHand }
 
-    /// <summary>Keeps the IK goals and look-at as they are set.</summary>
+    /// <summary>Keeps the IK goals (until the next frame's pose), weights and look-at as they are set.</summary>
     public class Animator : Behaviour
     {
         Dictionary<AvatarIKGoal, Vector3> positions = new Dictionary<AvatarIKGoal, Vector3>();
@@ -168,6 +168,8 @@ namespace UnityEngine
         public float lookAtWeight { get; private set; }
         public Vector3 lookAtPosition { get; private set; }
 
+        /// <summary>Each frame's pose puts the IK goals back where the animation has them.</summary>
+        internal void NewPose() => positions.Clear();
         public Vector3 GetIKPosition(AvatarIKGoal goal) => positions.TryGetValue(goal, out Vector3 p) ? p : transform.position;
         public void SetIKPosition(AvatarIKGoal goal, Vector3 position) => positions[goal] = position;
         public float GetIKPositionWeight(AvatarIKGoal goal) => weights.TryGetValue(goal, out float w) ? w : 0f;

@@ -61,8 +61,11 @@ namespace UnityEngine
             World.CallAll("LateUpdate");
             foreach (GameObject go in World.LiveObjects())
             {
-                if (go.GetComponent<Animator>() != null)
+                if (go.GetComponent<Animator>() is Animator animator)
+                {
+                    animator.NewPose();
                     go.SendMessage("OnAnimatorIK", 0);
+                }
             }
             GUI.labels.Clear();
             World.CallAll("OnGUI");
