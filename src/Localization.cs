@@ -9,11 +9,6 @@ public class Localization
     public Localization(string resourcePath)
     {
         TextAsset asset = Resources.Load(resourcePath) as TextAsset;
-        if(asset == null)
-        {
-            Debug.LogError("No localization " + resourcePath);
-            return;
-        }
         foreach(string line in asset.text.Split('\n'))
         {
             int i = line.IndexOf('=');
