@@ -1,11 +1,11 @@
 using UnityEngine;
 using Xunit;
 using static Program;
-using S = MainCharacterControl.State;
+using State = MainCharacterControl.State;
 
 public class CutsceneJobTests : GameTest
 {
-    const string I = "AnimationInit", E = "AnimationEnd";
+    const string Init = "AnimationInit", End = "AnimationEnd";
     static GameObject Hero => MasterManager.player;
     static SavedGame Save => SavedGame.Get();
     static string Said => MasterManager.dialogPlayer.currentDialog;
@@ -43,7 +43,7 @@ public class CutsceneJobTests : GameTest
     {
         Level();
         AddAnimation(Asset("Prefabs/Cutscenes/Scene005_heroSleeps"), Clip("Scene005_heroSleeps", 9));
-        var card = Play<Scene001_Chapter>("scene001_chapter" + n, (0, I), (1, "LaunchHeroSleepCutscene"), (2, E));
+        var card = Play<Scene001_Chapter>("scene001_chapter" + n, (0, Init), (1, "LaunchHeroSleepCutscene"), (2, End));
         (card.chapterNb, card.skin) = (n, new GUISkin());
         string text = "Chapter " + n + "\n\n-\n\n" + title;
         Run(0.1f);
@@ -67,7 +67,7 @@ public class CutsceneJobTests : GameTest
         Child(island, "frame_heroStart").transform.position = start;
         Put("link", new(3, 2, 3)).tag = "Link";
         Asset("Prefabs/Sounds/newQuestSound");
-        Play<Scene005_heroSleeps>("Scene005_heroSleeps", (0, I), (1, "LinkRings"), (2, E));
+        Play<Scene005_heroSleeps>("Scene005_heroSleeps", (0, Init), (1, "LinkRings"), (2, End));
         var hero = Hero.GetComponent<HeroCutsceneControl>();
         Run(0.1f);
         Assert.True(Cam("zephyrIsland")["scene005_cameraZoomOut"].time > 0 && hero.sleeping);
@@ -84,7 +84,7 @@ public class CutsceneJobTests : GameTest
     {
         Level();
         Put("eagleIsland");
-        Play<Scene010_EagleIslands>("scene010_eagle", (0, I), (1, E));
+        Play<Scene010_EagleIslands>("scene010_eagle", (0, Init), (1, End));
         Run(0.1f);
         Assert.True(Cam("eagleIsland")["scene010_eaglePano"].time > 0);
         Assert.Equal(0.4f, DayManager.Get().normalizedTime, 2);
@@ -100,14 +100,14 @@ public class CutsceneJobTests : GameTest
         Put("josh", josh).tag = "Instructor";
         var door = Put("door_dungeonBo").AddComponent<Door>();
         Asset("Prefabs/Effects/Particles/Smoke/zenSmoke").tag = "Smoke";
-        Play<Scene015_DungeonOpening>("scene015", (0, I), (1, "Scene015JoshSmoke"), (2, "Scene015MoveCam"), (3, "Scene015OpenDungeonBoDoor"), (4, E));
+        Play<Scene015_DungeonOpening>("scene015", (0, Init), (1, "Scene015JoshSmoke"), (2, "Scene015MoveCam"), (3, "Scene015OpenDungeonBoDoor"), (4, End));
         Run(0.1f);
         var cam = Cam("thiefGuild");
         Near(Camera.main.transform.position, cam.transform.position);
         Run(1);
         var puffs = GameObject.FindGameObjectsWithTag("Smoke");
         Near(josh + 1.44f * Vector3.up, puffs[4].transform.position);
-        Assert.True(puffs.Length == 5 && !GameObject.FindGameObjectWithTag("Instructor") && MasterManager.playerControl.GetState() == S.Normal);
+        Assert.True(puffs.Length == 5 && !GameObject.FindGameObjectWithTag("Instructor") && MasterManager.playerControl.GetState() == State.Normal);
         Run(3);
         Assert.True(cam["scene015_cameraDungeonBoOpening"].time > 0 && door.open && !GameObject.Find("scene015"));
     }
@@ -117,7 +117,7 @@ public class CutsceneJobTests : GameTest
     int reached;
     static GameObject[] Robots => GameObject.FindGameObjectsWithTag("Robot");
 
-    void Ship(S state = S.Swim)
+    void Ship(State state = State.Swim)
     {
         Level();
         for (int i = 0; i < 4; i++)
@@ -175,8 +175,8 @@ public class CutsceneJobTests : GameTest
         }
     }
 
-    [Theory, InlineData(S.Turtle, 150, 1), InlineData(S.Normal, 150, 0), InlineData(S.Swim, 250, 0)]
-    public void RobotSpawnConditions(S state, float away, int robots)
+    [Theory, InlineData(State.Turtle, 150, 1), InlineData(State.Normal, 150, 0), InlineData(State.Swim, 250, 0)]
+    public void RobotSpawnConditions(State state, float away, int robots)
     {
         Ship(state);
         Chase(2, away);
