@@ -9,9 +9,6 @@ namespace UnityEngine
     {
         public float time;
         public string functionName;
-        public string stringParameter;
-        public float floatParameter;
-        public int intParameter;
         public Object objectReferenceParameter;
     }
 
@@ -102,7 +99,7 @@ namespace UnityEngine
                 foreach (AnimationEvent e in s.clip.events)
                 {
                     if (e.time > from && e.time <= to && gameObject)
-                        gameObject.SendMessage(e.functionName, e.stringParameter ?? (object)e.objectReferenceParameter ?? (e.floatParameter != 0f ? (object)e.floatParameter : e.intParameter));
+                        gameObject.SendMessage(e.functionName, e.objectReferenceParameter);
                 }
                 if (to >= s.length)
                     s.playing = false;

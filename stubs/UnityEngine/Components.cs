@@ -22,7 +22,7 @@ namespace UnityEngine
         }
     }
 
-    public enum LightShadows { None, Hard, Soft }
+    public enum LightShadows { None, Hard }
 
     public class Light : Behaviour
     {
@@ -45,21 +45,18 @@ namespace UnityEngine
         public Texture2D(int width, int height) { }
     }
 
+    /// <summary>Only the main colour is kept; shader properties feed no renderer here.</summary>
     public class Material : Object
     {
-        Dictionary<string, object> properties = new Dictionary<string, object>();
         public Color color = Color.white;
         public Material() { }
         public Material(Material source)
         {
             name = source.name;
             color = source.color;
-            properties = new Dictionary<string, object>(source.properties);
         }
-        public void SetFloat(string property, float value) => properties[property] = value;
-        public float GetFloat(string property) => properties.TryGetValue(property, out object v) ? (float)v : 0f;
-        public void SetColor(string property, Color value) => properties[property] = value;
-        public Color GetColor(string property) => properties.TryGetValue(property, out object v) ? (Color)v : default;
+        public void SetFloat(string property, float value) { }
+        public void SetColor(string property, Color value) { }
     }
 
     public class Renderer : Component
@@ -154,7 +151,7 @@ namespace UnityEngine
         }
     }
 
-    public enum AvatarIKGoal { LeftFoot, RightFoot, LeftHand, RightHand }
+    public enum AvatarIKGoal { LeftFoot, RightFoot }
 
     /// <summary>Keeps the IK goals (until the next frame's pose), weights and look-at as they are set.</summary>
     public class Animator : Behaviour
@@ -184,7 +181,7 @@ namespace UnityEngine
         }
     }
 
-    public enum FogMode { Linear = 1, Exponential, ExponentialSquared }
+    public enum FogMode { Linear = 1 }
 
     public static class RenderSettings
     {
@@ -196,13 +193,11 @@ namespace UnityEngine
         public static FogMode fogMode;
     }
 
+    /// <summary>Shader globals feed no renderer here.</summary>
     public static class Shader
     {
-        static Dictionary<string, object> globals = new Dictionary<string, object>();
-        public static void SetGlobalFloat(string name, float value) => globals[name] = value;
-        public static void SetGlobalVector(string name, Vector3 value) => globals[name] = value;
-        public static float GetGlobalFloat(string name) => globals.TryGetValue(name, out object v) ? (float)v : 0f;
-        public static Vector3 GetGlobalVector(string name) => globals.TryGetValue(name, out object v) ? (Vector3)v : default;
+        public static void SetGlobalFloat(string name, float value) { }
+        public static void SetGlobalVector(string name, Vector3 value) { }
     }
 
     public static class Screen
@@ -229,5 +224,5 @@ namespace UnityEngine
 
 namespace UnityEngine.Rendering
 {
-    public enum AmbientMode { Skybox, Trilight, Flat = 3, Custom }
+    public enum AmbientMode { Flat = 3 }
 }

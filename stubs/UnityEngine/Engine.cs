@@ -217,7 +217,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Console.WriteLine(message);
-        public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
         public static void LogError(object message) => Console.WriteLine("Error: " + message);
         public static void LogException(Exception exception) => Console.WriteLine("Exception: " + exception);
     }
@@ -260,7 +259,6 @@ namespace UnityEngine.SceneManagement
     public static class SceneManager
     {
         public static void LoadScene(string sceneName) => World.LoadScene(sceneName, false);
-        public static Scene GetActiveScene() => World.activeScene;
         public static void MoveGameObjectToScene(GameObject go, Scene scene) => go.sceneRef = scene;
     }
 }

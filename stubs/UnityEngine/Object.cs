@@ -109,15 +109,15 @@ namespace UnityEngine
             return copy;
         }
 
-        /// <summary>The fields Unity's serializer keeps: public or [SerializeField], of a serializable type.</summary>
+        /// <summary>The fields Unity's serializer keeps: public ones of a serializable type.</summary>
         internal static IEnumerable<FieldInfo> SerializedFields(Type type)
         {
             for (Type t = type; t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
             {
-                foreach (FieldInfo f in t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
                 {
                     Type ft = f.FieldType;
-                    if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsNotSerialized && !f.IsInitOnly
+                    if (f.IsPublic && !f.IsNotSerialized && !f.IsInitOnly
                         && (ft.IsValueType || ft == typeof(string) || typeof(Object).IsAssignableFrom(ft) || ft.IsArray
                             || (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
                             || (ft.IsSerializable && !typeof(IEnumerable).IsAssignableFrom(ft) && !typeof(Delegate).IsAssignableFrom(ft))))
@@ -193,9 +193,6 @@ namespace UnityEngine
 
     [AttributeUsage(AttributeTargets.Field)]
     public class HideInInspector : Attribute { }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public class SerializeField : Attribute { }
 
     [AttributeUsage(AttributeTargets.Field)]
     public class HeaderAttribute : Attribute
