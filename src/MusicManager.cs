@@ -7,8 +7,8 @@ public class MusicManager : Singleton<MusicManager>
     {
         public string name;
         public int priority;
-        public bool loop;
         public AudioSource source;
+        public bool held; // paused by this manager, to be played again
     }
 
     private List<Music> musics = new List<Music>();
@@ -25,7 +25,6 @@ public class MusicManager : Singleton<MusicManager>
         Music m = new Music();
         m.name = name;
         m.priority = priority;
-        m.loop = loop;
         m.source = gameObject.AddComponent<AudioSource>();
         m.source.clip = Resources.Load("Musics/" + name) as AudioClip;
         m.source.loop = loop;
@@ -52,7 +51,10 @@ public class MusicManager : Singleton<MusicManager>
     public void PauseAllMusics()
     {
         foreach(Music m in musics)
+        {
             m.source.Pause();
+            m.held = true;
+        }
     }
 
     // An unknown name starts that music as a looping level theme.
@@ -87,13 +89,11 @@ public class MusicManager : Singleton<MusicManager>
         Music best = GetHighest();
         foreach(Music m in musics)
         {
-            if(m == best)
-            {
-                if(!m.source.isPlaying)
-                    m.source.Play();
-            }
-            else if(m.source.isPlaying)
+            if(m == best && m.held)
+                m.source.Play();
+            else if(m != best && !m.held)
                 m.source.Pause();
+            m.held = m != best;
         }
     }
 }

@@ -24,8 +24,6 @@ namespace UnityEngine
             World.all.Add(this);
         }
 
-        public GameObject() : this("New Game Object") { }
-
         public Scene scene => transform.root.gameObject.sceneRef;
         public bool activeInHierarchy => activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
         internal bool InWorld => !destroyed && scene.IsValid();
