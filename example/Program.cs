@@ -78,7 +78,9 @@ public static class Program
 
         // The intro's events, as its clip sends them; the music hands over at 71.5 s of introTheme.
         GameObject intro = Engine.Prefab("scene000_Intro");
-        intro.AddComponent<Scene000_Intro>();
+        Scene000_Intro introScript = intro.AddComponent<Scene000_Intro>();
+        introScript.movingGrass = new Material { name = "movingGrass" };
+        introScript.movingBush = new Material { name = "movingBush" };
         AddAnimation(intro, Clip("scene000_Intro", 80f, (0f, "AnimationInit"), (1f, "StartMusic"), (60f, "PlayerStartsRunning"), (80f, "AnimationEnd")));
         Engine.AddAsset("Prefabs/Cutscenes/scene000_Intro", intro);
 

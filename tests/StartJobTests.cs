@@ -154,12 +154,14 @@ public class StartJobTests : GameTest
         StartGame();
         Run(3f);
         bool calledBack = false;
+        RenderSettings.skybox = new Material();
         StoryManager.Get().LoadLevel("cave", () => calledBack = true, true, true, Color.black, 1f);
         Run(1f);
         Assert.Equal(GameManager.GameState.Loading, GameManager.GetGameState());
         Run(3f);
         Assert.Equal("cave", Application.loadedLevelName);
         Assert.True(calledBack);
+        Assert.Null(RenderSettings.skybox);
         Assert.Null(GameObject.Find("thiefGuild"));
         Assert.NotNull(GameObject.Find("caveGenerated/rock"));
         Assert.NotNull(GameObject.Find("walls/wall"));
@@ -167,6 +169,19 @@ public class StartJobTests : GameTest
         Assert.False(CutSceneManager.Get().IsAnythingPlaying());
         AssertNear(GameObject.Find("cave/playerSpawn").transform.position, MasterManager.player.transform.position);
         Assert.Equal(GameManager.GameState.InGame, GameManager.GetGameState());
+    }
+
+    [Fact]
+    public void AnEmptyLevelNameLeavesTheLevelLoadedAndRespawnsTheHero()
+    {
+        StartGame();
+        Run(3f);
+        MasterManager.player.transform.position = new Vector3(50f, 0f, 50f);
+        StoryManager.Get().LoadLevel("");
+        Run(4f);
+        Assert.Equal("thiefGuild", Application.loadedLevelName);
+        Assert.NotNull(GameObject.Find("thiefGuild"));
+        AssertNear(GameObject.Find("playerSpawn_guildYard").transform.position, MasterManager.player.transform.position);
     }
 
     [Fact]
@@ -256,6 +271,7 @@ public class StartJobTests : GameTest
         StartGame();
         Run(76f);
         Assert.True(CutSceneManager.Get().IsAnythingPlaying());
+        Assert.Equal("movingGrass", GameObject.Find("earthShip2/grassTuft01").GetComponent<MeshRenderer>().sharedMaterial.name);
         Assert.Equal("thiefGuildTheme", MusicManager.Get().GetHighestMusic());
         Run(9f);
         Assert.Null(MasterManager.player.transform.parent);

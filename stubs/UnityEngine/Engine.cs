@@ -177,6 +177,11 @@ namespace UnityEngine
 
         internal static void LoadScene(string name, bool additive)
         {
+            if (!sceneBuilders.TryGetValue(name, out Action build))
+            {
+                Debug.LogError("Scene '" + name + "' couldn't be loaded: it is not in the game's build");
+                return;
+            }
             if (!additive)
             {
                 foreach (GameObject go in all.ToArray())
@@ -193,8 +198,7 @@ namespace UnityEngine
             deferAwake++;
             try
             {
-                if (sceneBuilders.TryGetValue(name, out Action build))
-                    build();
+                build();
             }
             finally
             {
@@ -202,6 +206,17 @@ namespace UnityEngine
                 buildScene = previous;
             }
             Wake();
+            if (additive)
+                return;
+            int level = new List<string>(sceneBuilders.Keys).IndexOf(name);
+            foreach (GameObject go in LiveObjects())
+            {
+                foreach (Component c in go.components.ToArray())
+                {
+                    if (c is Behaviour b && b.enabled && c.awoken && !c.destroyed && go.activeInHierarchy)
+                        Invoke(c, "OnLevelWasLoaded", level);
+                }
+            }
         }
     }
 
