@@ -34,6 +34,11 @@ public class IKCorrect : MonoBehaviour {
 
     anim.SetIKPosition(AvatarIKGoal.LeftFoot, leftFoot + rayOrigin * -0.5f);
     anim.SetIKPosition(AvatarIKGoal.RightFoot, rightFoot + rayOrigin * -0.5f);
+
+    // The weights are set here, in the IK pass, at full strength, so the feet follow the offset goals
+    // completely.
+    anim.SetIKPositionWeight(AvatarIKGoal.LeftFoot, 1);
+    anim.SetIKPositionWeight(AvatarIKGoal.RightFoot, 1);
   }
 
   void LateUpdate() {
@@ -43,10 +48,5 @@ public class IKCorrect : MonoBehaviour {
 
     anim.SetIKPosition(AvatarIKGoal.LeftFoot, leftFoot + rayOrigin * -0.5f);
     anim.SetIKPosition(AvatarIKGoal.RightFoot, rightFoot + rayOrigin * -0.5f);
-
-    // The weights are only set here, at full strength, so the feet follow the offset goals
-    // completely.
-    anim.SetIKPositionWeight(AvatarIKGoal.LeftFoot, 1);
-    anim.SetIKPositionWeight(AvatarIKGoal.RightFoot, 1);
   }
 }

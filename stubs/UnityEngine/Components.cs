@@ -153,7 +153,7 @@ namespace UnityEngine
 
     public enum AvatarIKGoal { LeftFoot, RightFoot }
 
-    /// <summary>Keeps the IK goals (until the next frame's pose), weights and look-at as they are set.</summary>
+    /// <summary>Keeps the IK goals and weights (until the next frame's pose) and look-at as they are set.</summary>
     public class Animator : Behaviour
     {
         Dictionary<AvatarIKGoal, Vector3> positions = new Dictionary<AvatarIKGoal, Vector3>();
@@ -165,8 +165,13 @@ namespace UnityEngine
         public float lookAtWeight { get; private set; }
         public Vector3 lookAtPosition { get; private set; }
 
-        /// <summary>Each frame's pose puts the IK goals back where the animation has them.</summary>
-        internal void NewPose() => positions.Clear();
+        /// <summary>Each frame's pose puts the IK goals back where the animation has them, at no weight: only
+        /// what the IK pass sets counts.</summary>
+        internal void NewPose()
+        {
+            positions.Clear();
+            weights.Clear();
+        }
         public Vector3 GetIKPosition(AvatarIKGoal goal) => positions.TryGetValue(goal, out Vector3 p) ? p : transform.position;
         public void SetIKPosition(AvatarIKGoal goal, Vector3 position) => positions[goal] = position;
         public float GetIKPositionWeight(AvatarIKGoal goal) => weights.TryGetValue(goal, out float w) ? w : 0f;
