@@ -87,6 +87,7 @@ public class SaveLoadManager : MonoBehaviour
                 catch(Exception)
                 {
                     Debug.LogError("Save " + filePath + " deserialization failed");
+                    stream.Close();
                     return false;
                 }
             }
@@ -132,19 +133,20 @@ public class SaveLoadManager : MonoBehaviour
         isSaving = true;
         Debug.Log("thread save " + saveIndex + " " +saves[saveIndex].story.Keys.Count + " " + saves[saveIndex].saveName);
         byte[] bytes = null;
-        Thread th = new Thread(() => TestSave(saves[saveIndex],bytes));
+        SavedGame saveData = saves[saveIndex];
+        Thread th = new Thread(() => TestSave(saveData,bytes));
         th.IsBackground = true;
         th.Start();
     }
 
     void TestSave(SavedGame saveData, byte[] bytes)
     {		
-        string saveName = saves[saveIndex].saveName;
+        string saveName = saveData.saveName;
         DateTime begin = DateTime.Now;
         Stream newFile = File.Open(saveName, FileMode.Create);
         BinaryFormatter serializer = new BinaryFormatter();
         serializer.Binder = new VersionDeserializationBinder();
-        serializer.Serialize(newFile,saves[saveIndex]);
+        serializer.Serialize(newFile,saveData);
         DateTime end = DateTime.Now;
         isSaving = false;
         newFile.Close();
@@ -184,6 +186,7 @@ public class SaveLoadManager : MonoBehaviour
                 }
                 catch(Exception)
                 {
+                    stream.Close();
                     return false;
                 }
             }

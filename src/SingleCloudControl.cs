@@ -41,4 +41,8 @@ public class SingleCloudControl : MonoBehaviour {
 		mesh.colors = colors;
 		mesh.vertices = vertices;
 	}
+
+	void OnDestroy () {
+		Destroy (mesh);
+	}
 }
