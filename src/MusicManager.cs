@@ -12,6 +12,7 @@ public class MusicManager : Singleton<MusicManager>
     }
 
     private List<Music> musics = new List<Music>();
+    private bool paused; // PauseAllMusics holds every music until ResumeAllMusics
 
     Music Find(string name)
     {
@@ -46,6 +47,7 @@ public class MusicManager : Singleton<MusicManager>
     {
         while(musics.Count > 0)
             RemoveMusic(musics[0].name);
+        paused = false;
     }
 
     public void PauseAllMusics()
@@ -55,6 +57,12 @@ public class MusicManager : Singleton<MusicManager>
             m.source.Pause();
             m.held = true;
         }
+        paused = true;
+    }
+
+    public void ResumeAllMusics()
+    {
+        paused = false;
     }
 
     // An unknown name starts that music as a looping level theme.
@@ -84,7 +92,7 @@ public class MusicManager : Singleton<MusicManager>
 
     void Update()
     {
-        if(GameManager.GetGameState() == GameManager.GameState.Menu)
+        if(paused)
             return;
         Music best = GetHighest();
         foreach(Music m in musics)

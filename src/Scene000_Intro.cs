@@ -118,6 +118,7 @@ public class Scene000_Intro : BasicCutscene {
     Utils.ResumeAnimation(cutSceneCamera.GetComponent<Animation>());
     Utils.ResumeAnimation(MasterManager.player.GetComponent<Animation>());
     Utils.ResumeAnimation(boatAnimation);
+    MusicManager.Get().ResumeAllMusics();
   }
 
   public override void End(string info) {
