@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-public class WorldJobTests : GameTest
+public class WorldTests : GameTest
 {
     static Vector3 Vec(float x, float y, float z) => new Vector3(x, y, z);
     static void Near(Vector3 expected, Vector3 actual, float tolerance = 0.01f) => Assert.True(Vector3.Distance(expected, actual) < tolerance);

@@ -3,7 +3,7 @@ using Xunit;
 using static Program;
 using State = MainCharacterControl.State;
 
-public class CutsceneJobTests : GameTest
+public class CutsceneTests : GameTest
 {
     const string Init = "AnimationInit", End = "AnimationEnd";
     static GameObject Hero => MasterManager.player;
