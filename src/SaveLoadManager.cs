@@ -132,14 +132,13 @@ public class SaveLoadManager : MonoBehaviour
     {
         isSaving = true;
         Debug.Log("thread save " + saveIndex + " " +saves[saveIndex].story.Keys.Count + " " + saves[saveIndex].saveName);
-        byte[] bytes = null;
         SavedGame saveData = saves[saveIndex];
-        Thread th = new Thread(() => TestSave(saveData,bytes));
+        Thread th = new Thread(() => WriteSave(saveData));
         th.IsBackground = true;
         th.Start();
     }
 
-    void TestSave(SavedGame saveData, byte[] bytes)
+    void WriteSave(SavedGame saveData)
     {		
         string saveName = saveData.saveName;
         DateTime begin = DateTime.Now;
