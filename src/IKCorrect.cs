@@ -30,10 +30,9 @@ public class IKCorrect : MonoBehaviour {
   void OnAnimatorIK(int layer) {
     Vector3 leftFoot = anim.GetIKPosition(AvatarIKGoal.LeftFoot);
     Vector3 rightFoot = anim.GetIKPosition(AvatarIKGoal.RightFoot);
-    Vector3 rayOrigin = Vector3.up;
 
-    anim.SetIKPosition(AvatarIKGoal.LeftFoot, leftFoot + rayOrigin * -0.5f);
-    anim.SetIKPosition(AvatarIKGoal.RightFoot, rightFoot + rayOrigin * -0.5f);
+    anim.SetIKPosition(AvatarIKGoal.LeftFoot, leftFoot + Vector3.up * -0.5f);
+    anim.SetIKPosition(AvatarIKGoal.RightFoot, rightFoot + Vector3.up * -0.5f);
 
     // The weights are set here, in the IK pass, at full strength, so the feet follow the offset goals
     // completely.
@@ -44,9 +43,8 @@ public class IKCorrect : MonoBehaviour {
   void LateUpdate() {
     Vector3 leftFoot = anim.GetIKPosition(AvatarIKGoal.LeftFoot);
     Vector3 rightFoot = anim.GetIKPosition(AvatarIKGoal.RightFoot);
-    Vector3 rayOrigin = Vector3.up;
 
-    anim.SetIKPosition(AvatarIKGoal.LeftFoot, leftFoot + rayOrigin * -0.5f);
-    anim.SetIKPosition(AvatarIKGoal.RightFoot, rightFoot + rayOrigin * -0.5f);
+    anim.SetIKPosition(AvatarIKGoal.LeftFoot, leftFoot + Vector3.up * -0.5f);
+    anim.SetIKPosition(AvatarIKGoal.RightFoot, rightFoot + Vector3.up * -0.5f);
   }
 }
