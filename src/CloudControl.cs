@@ -25,8 +25,8 @@ public class CloudControl : MonoBehaviour {
 		rz = UnityEngine.Random.Range(0f, 360f);
 		scaleInit = UnityEngine.Random.Range(300f, 600f);
 
-		if (target == null && UnityEngine.Camera.main) {
-			target = UnityEngine.Camera.main.transform;
+		if (target == null && Camera.main) {
+			target = Camera.main.transform;
 		}
 
 		// Random.Range with int arguments excludes the upper bound, so this loads clouds2, clouds3
@@ -45,14 +45,14 @@ public class CloudControl : MonoBehaviour {
 		if (!target) {
 			return;
 		}
-		transform.localScale = new UnityEngine.Vector3(scaleInit * scaleFactor, scaleInit * scaleFactor, scaleInit * scaleFactor);
+		transform.localScale = new Vector3(scaleInit * scaleFactor, scaleInit * scaleFactor, scaleInit * scaleFactor);
 
-		ry += speedInit * speedFactor * UnityEngine.Time.deltaTime;
-		transform.rotation = UnityEngine.Quaternion.Euler(0, ry, 0);
+		ry += speedInit * speedFactor * Time.deltaTime;
+		transform.rotation = Quaternion.Euler(0, ry, 0);
 		// Steps back radius units along the yaw-only forward, so the cloud orbits the target as ry
 		// grows.
-		transform.position = new UnityEngine.Vector3 (target.position.x, transform.parent.position.y, target.position.z) + radius * -transform.forward;
+		transform.position = new Vector3 (target.position.x, transform.parent.position.y, target.position.z) + radius * -transform.forward;
 		transform.LookAt (target);
-		transform.rotation *= UnityEngine.Quaternion.Euler (0, 0, rz);
+		transform.rotation *= Quaternion.Euler (0, 0, rz);
 	}
 }

@@ -16,7 +16,7 @@ public class CloudGenerator : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		for (int i = 0; i < nbClouds; i++) {
-			GameObject g = UnityEngine.Object.Instantiate (cloud, UnityEngine.Vector3.zero, UnityEngine.Quaternion.identity) as GameObject;
+			GameObject g = UnityEngine.Object.Instantiate (cloud, Vector3.zero, Quaternion.identity);
 			g.transform.parent = transform;
 			// The cloud prefab must carry CloudControl, or the next line throws.
 			CloudControl c = g.GetComponent<CloudControl> ();
