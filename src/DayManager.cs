@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -63,7 +64,7 @@ public class DayManager : MonoBehaviour {
     public Vector2      windSpeed;
     public float        windPower;
 
-    private System.Collections.Generic.List<CloudManager> cloudManagers = new System.Collections.Generic.List<CloudManager>();
+    private List<CloudManager> cloudManagers = new List<CloudManager>();
 
     /// <summary>
     /// Duplicates are ignored. Destroyed zones are pruned in LateUpdate.
